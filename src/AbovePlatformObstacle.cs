@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public abstract class AbovePlatformObstacle : Obstacle {
+    protected abstract float Height { get; }
+
+    /// <summary>
+    /// Only the first platform of the pair is used. The obstacle is centered horizontally on its
+    /// top edge, and Height is used as an absolute world y, not an offset above the platform.
+    /// </summary>
+    protected override void Spawn(Transform parent, PlatformManager.PlatformOperator platformOperator,
+                                  (BoundsInt, BoundsInt) platforms) {
+        BoundsInt minorPlatform = platforms.Item1;
+        Vector3 topLeft = platformOperator.CellToWorld(new Vector3Int(minorPlatform.min.x, minorPlatform.max.y, 0));
+        Vector3 topRight = platformOperator.CellToWorld(new Vector3Int(minorPlatform.max.x, minorPlatform.max.y, 0));
+        float x = Mathf.Lerp(topLeft.x, topRight.x, 0.5f);
+        float y = Height;
+        transform.SetParent(parent);
+        transform.position = new Vector3(x, y);
+    }
+}
