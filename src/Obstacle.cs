@@ -1,4 +1,4 @@
-using LevelConfig;
+using static LevelConfig;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;

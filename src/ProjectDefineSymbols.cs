@@ -22,4 +22,11 @@ public static class ProjectDefineSymbols {
         }
         LogInfo("(runtime) No Debug Logs");
     }
+
+    [RuntimeInitializeOnLoadMethod]
+    private static void ApplySymbols() {
+#if NO_DEBUG_LOGS
+        DisableRuntimeLogs();
+#endif
+    }
 }

@@ -164,7 +164,7 @@ public class WorldDispatcher : MonoBehaviour
 		int[] platformsAvailable = platforms.Select((_, i) => i).OrderBy(x => UnityEngine.Random.value).Take(amountOnPT).ToArray();
 
 		// What platforms have the most distance between them? Let's spawn more coins between them
-		List<(float delta, int index)> mostSpaceBetweenPlatforms = spaceBetweenPlatforms.Select((pair, i) => (pair.next.center.x 
+		List<(float delta, int index)> mostSpaceBetweenPlatforms = spaceBetweenPlatforms.Select((pair, i) => (delta: pair.next.center.x 
 			- pair.current.center.x, i)).OrderByDescending(x => x.delta).ToList(); // the bigger delta, the more coins will spawn between them
 		
 		// Coins amount between different platforms

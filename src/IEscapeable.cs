@@ -1,0 +1,6 @@
+using System;
+
+public interface IEscapeable
+{
+    Action OnEscape { get; set; }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks obstacles that hold the ball where it hits them.
+/// </summary>
+public interface IStickyObstacle
+{
+}

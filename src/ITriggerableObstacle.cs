@@ -1,0 +1,4 @@
+public interface ITriggerableObstacle
+{
+    void Trigger();
+}

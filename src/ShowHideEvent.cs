@@ -1,0 +1,7 @@
+public enum ShowHideEvent
+{
+    BeforeShow,
+    AfterShow,
+    BeforeHide,
+    AfterHide
+}
