@@ -89,7 +89,7 @@ public class GameScene
         text.AppendLine("Buttons: " + string.Join(", ", visible.Where(t => t.GetComponent<Button>() && Clickable(t)).Select(t => t.name)));
         text.AppendLine($"GameState: {GameState.Current}  Coins: {MoneyManager.Instance.Currency}");
         if (GameState.Current != GameState.State.Menu)
-            text.AppendLine($"Ball: {ball.transform.position}  Music left: {world.gameMusic.TimeLeft:F1} s");
+            text.AppendLine(FormattableString.Invariant($"Ball: {ball.transform.position}  Music left: {world.gameMusic.TimeLeft:F1} s"));
         return text.ToString();
     }
 
@@ -272,8 +272,8 @@ public class GameScene
         platforms.grid = Node("Grid", world.staticGroup).AddComponent<Grid>();
         platforms.tilemap = Node("Tilemap", platforms.grid.transform).AddComponent<Tilemap>();
         platforms.colliders = Node("Colliders", world.staticGroup).transform;
-        platforms.platformLengthMin = 0.6f;
-        platforms.platformLengthMax = 1f;
+        platforms.platformLengthMin = 0.5f;
+        platforms.platformLengthMax = 0.8f;
 
         var ball = world.ball = Node("Ball", world.dynamicGroup, typeof(Rigidbody2D), typeof(BallTrigger)).AddComponent<BallController>();
         ball.gravity = 6;
@@ -287,7 +287,7 @@ public class GameScene
 
         var gameOver = Node("GameOverZone", world.dynamicGroup).AddComponent<BoxCollider2D>();
         gameOver.tag = "GameOver";
-        gameOver.transform.localPosition = new Vector3(0, 1);
+        gameOver.transform.localPosition = new Vector3(0, 3.3f);
         gameOver.size = new Vector2(40, 1);
         return world;
     }

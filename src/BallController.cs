@@ -124,7 +124,7 @@ public class BallController : MonoBehaviour
                 }
                 onFall?.Invoke();
             }
-            else if (velocityY <= 0 && lastTest.isCrashing && lastTest.isGroundBelow)
+            else if (lastTest.isCrashing && lastTest.isGroundBelow)
             {
                 transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
                 velocityY = 0;

@@ -21,7 +21,7 @@ namespace UnityEngine {
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-        public override string ToString() => $"({x:F2}, {y:F2})";
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2})");
     }
 
     [Serializable]
@@ -49,7 +49,7 @@ namespace UnityEngine {
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
     }
 
     [Serializable]
