@@ -12,6 +12,7 @@ public class JobTests : GameTest
     public void MainMenuLeadsToEachScreenAndHidesVipFromSubscribers()
     {
         Assert.Equal(new[] { "MainMenu" }, Screens);
+        Assert.Equal(150, Screen<MainMenuUI>().bannerZone.minHeight);
         foreach (var (button, screen) in new[] { ("ButtonPlay", "LevelSelect"), ("ButtonBalls", "BallSelect"), ("ButtonVIP", "Subscription"), ("ButtonSettings", "Settings") })
         {
             Click(button);
@@ -155,7 +156,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void CoinsCountTwiceWithThePremiumInApp()
+    public void ThePremiumInAppDoublesCoinsAndUnlocksEveryLevel()
     {
         foreach (bool premium in new[] { false, true })
         {
@@ -166,6 +167,10 @@ public class JobTests : GameTest
             Assert.False(coin.activeSelf);
         }
         Assert.Equal(3, MoneyManager.Instance.Currency);
+
+        Rebuild();
+        LevelsData.CurrentIndex = 1;
+        Assert.Equal(LevelsData.Status.Unlocked, LevelsData.Current.ActualStatus);
     }
 
     [Fact]
