@@ -9,7 +9,6 @@ namespace UnityEngine {
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
         public static Vector2 right => new Vector2(1, 0);
         public static Vector2 down => new Vector2(0, -1);
@@ -74,7 +73,6 @@ namespace UnityEngine {
         public Vector3 eulerAngles;
 
         public static Quaternion identity => new Quaternion();
-        public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
     }
 
     [Serializable]

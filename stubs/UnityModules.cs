@@ -44,10 +44,10 @@ namespace UnityEngine {
     /// <summary>No gravity or solver: the engine moves a body by its velocity each frame.</summary>
     public class Rigidbody2D : Behaviour {
         public Vector2 velocity;
-        public float mass = 1;
 
+        /// <summary>A body of unit mass.</summary>
         public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode) =>
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.deltaTime);
+            velocity += force * (mode == ForceMode2D.Impulse ? 1 : Time.deltaTime);
     }
 
     public struct ContactPoint2D {
@@ -254,10 +254,7 @@ namespace UnityEngine.UI {
 namespace UnityEngine.Tilemaps {
     public abstract class TileBase : ScriptableObject { }
 
-    public class Tile : TileBase {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
+    public class Tile : TileBase { }
 
     /// <summary>Cells under a Grid parent: a cell spans grid.cellSize in the tilemap's local space.</summary>
     public class Tilemap : Component {

@@ -109,7 +109,6 @@ namespace UnityEngine {
         public Transform parent { get => m_parent; set => SetParent(value); }
         public Transform root => parent == null ? this : parent.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
 
