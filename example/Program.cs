@@ -20,7 +20,6 @@ while ((line = Console.ReadLine()) != null)
             break;
         case "tap":
             Input.Press(KeyCode.Mouse0);
-            Engine.Frame();
             break;
         case "back":
             Input.Press(KeyCode.Escape);
