@@ -14,7 +14,7 @@ namespace UnityEngine {
     internal static class Serialization {
         private static readonly Dictionary<Type, FieldInfo[]> fieldsByType = new Dictionary<Type, FieldInfo[]>();
 
-        internal static FieldInfo[] Fields(Type type) {
+        private static FieldInfo[] Fields(Type type) {
             if (fieldsByType.TryGetValue(type, out var fields)) return fields;
             var list = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
