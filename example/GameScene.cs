@@ -78,7 +78,7 @@ public class GameScene
 
     /// <summary>
     /// The visible screens and popups, texts and buttons, the state and coins, and during a level
-    /// the ball and the music.
+    /// the ball, the music and the platforms on the screen.
     /// </summary>
     public string Describe()
     {
@@ -89,8 +89,24 @@ public class GameScene
         text.AppendLine("Buttons: " + string.Join(", ", visible.Where(t => t.GetComponent<Button>() && Clickable(t)).Select(t => t.name)));
         text.AppendLine($"GameState: {GameState.Current}  Coins: {MoneyManager.Instance.Currency}");
         if (GameState.Current != GameState.State.Menu)
+        {
             text.AppendLine(FormattableString.Invariant($"Ball: {ball.transform.position}  Music left: {world.gameMusic.TimeLeft:F1} s"));
+            text.AppendLine("Platforms (left x, right x, top y): " + string.Join("  ", Platforms().Select(b => FormattableString.Invariant($"[{b.min.x:F2}, {b.max.x:F2}, {b.max.y:F2}]"))));
+        }
         return text.ToString();
+    }
+
+    /// <summary>
+    /// The bounds of PlatformManager's platforms that are on the screen, left to right.
+    /// </summary>
+    private IEnumerable<Bounds> Platforms()
+    {
+        var platforms = (IEnumerable<(BoundsInt, Collider2D)>) typeof(PlatformManager)
+            .GetField("platforms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(world.platformManager);
+        Camera camera = world.gameCamera;
+        float halfWidth = camera.orthographicSize * camera.aspect;
+        return platforms.Select(p => p.Item2.bounds)
+            .Where(b => b.max.x > camera.transform.position.x - halfWidth && b.min.x < camera.transform.position.x + halfWidth);
     }
 
     private static IEnumerable<Transform> Visible(Transform node)

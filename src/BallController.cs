@@ -37,6 +37,7 @@ public class BallController : MonoBehaviour
     private PlatformTest lastTest;
     private float velocityY;
     private bool isGrounded;
+    private bool isLeavingPlatform;
     private bool isAlive;
     private bool isStuck;
     private bool wasMusicPlaying;
@@ -105,6 +106,7 @@ public class BallController : MonoBehaviour
             }
 
             lastTest = test(position, position + Vector3.up * velocityY * deltaTime, circle);
+            isLeavingPlatform &= lastTest.isGroundBelow;
             if (isGrounded)
             {
                 if (lastTest.isGroundBelow)
@@ -124,7 +126,8 @@ public class BallController : MonoBehaviour
                 }
                 onFall?.Invoke();
             }
-            else if (lastTest.isCrashing && lastTest.isGroundBelow)
+            // A jump to a lower platform starts downwards: it lands only once off the platform it left.
+            else if (lastTest.isCrashing && lastTest.isGroundBelow && !isLeavingPlatform)
             {
                 transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
                 velocityY = 0;
@@ -150,6 +153,7 @@ public class BallController : MonoBehaviour
         float height = (platformTest.forwardSurfacePoint ?? transform.position.y) - transform.position.y;
         velocityY = height / flightTime + gravity * flightTime / 2;
         isGrounded = false;
+        isLeavingPlatform = platformTest.isGroundBelow;
 
         Jumper.LastJumpEccentricity = eccentricity;
         if (eccentricity?.InBetween(-0.3f, 0.3f) ?? false)

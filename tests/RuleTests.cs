@@ -135,6 +135,33 @@ public class RuleTests : GameTest
         Assert.Null(platforms.TestBall(new Vector3(5.1f, 4.1f), Vector3.zero, null, 1).jumpTargetDistance);
     }
 
+    [Fact]
+    public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne()
+    {
+        var platforms = scene.world.platformManager;
+        platforms.platformLengthMin = platforms.platformLengthMax = 0.6f;
+        platforms.ResetMap();
+        platforms.DrawNextPlatform(4.95f, 0.05f);
+        platforms.DrawNextPlatform(4.05f, 1.05f);
+        var ball = scene.ball;
+        ball.Init(new Vector3(0.05f, 5), (p, next, c) => platforms.TestBall(p, next, c, 1), () => 2, () => 10,
+            null, _ => { }, null, _ => { });
+        Engine.Frame();
+        BallController.Jumper.Enable();
+        Input.Press(KeyCode.Mouse0);
+        BallController.Jumper.Update();
+        for (int i = 0; i < 30; i++)
+        {
+            ball.MoveX(2 / 60f, 100, out _);
+            Engine.Frame();
+            if (i == 5)
+                Assert.True(ball.transform.position.y < 4.95f);
+        }
+        Assert.Equal((1.05f, 4.1f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
+        // Still the tap's jump, not an automatic one from the edge.
+        Assert.NotNull(BallController.Jumper.LastJumpEccentricity);
+    }
+
     [Theory]
     [InlineData(typeof(StaticSpikesObstacle))]
     [InlineData(typeof(AxeObstacle))]
