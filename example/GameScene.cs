@@ -273,9 +273,9 @@ public class GameScene
         world.refCanvasRect = canvas;
         world.dynamicGroup = Node("Dynamic", world.transform).transform;
         world.gameCamera = Node("Camera", world.dynamicGroup).AddComponent<Camera>();
-        world.gameCamera.orthographicSize = 8;
+        world.gameCamera.orthographicSize = 5;
         world.gameCamera.aspect = 9 / 16f;
-        world.gameCamera.transform.position = new Vector3(0, 8, -10);
+        world.gameCamera.transform.position = new Vector3(0, 5, -10);
         world.background = Node("Background", world.dynamicGroup).transform;
         world.staticGroup = Node("Static", world.transform).transform;
         world.obstaclesGroup = Node("Obstacles", world.transform).transform;
@@ -303,7 +303,7 @@ public class GameScene
 
         var gameOver = Node("GameOverZone", world.dynamicGroup).AddComponent<BoxCollider2D>();
         gameOver.tag = "GameOver";
-        gameOver.transform.localPosition = new Vector3(0, 3.3f);
+        gameOver.transform.localPosition = new Vector3(0, 1.8f);
         gameOver.size = new Vector2(40, 1);
         return world;
     }

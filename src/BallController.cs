@@ -106,7 +106,7 @@ public class BallController : MonoBehaviour
             }
 
             lastTest = test(position, position + Vector3.up * velocityY * deltaTime, circle);
-            isLeavingPlatform &= lastTest.isGroundBelow;
+            isLeavingPlatform &= lastTest.isGroundBelow && lastTest.isCrashing;
             if (isGrounded)
             {
                 if (lastTest.isGroundBelow)
@@ -126,7 +126,8 @@ public class BallController : MonoBehaviour
                 }
                 onFall?.Invoke();
             }
-            // A jump to a lower platform starts downwards: it lands only once off the platform it left.
+            // A jump to a lower platform starts downwards: it lands only once it is over no platform, or
+            // over one whose top is below it.
             else if (lastTest.isCrashing && lastTest.isGroundBelow && !isLeavingPlatform)
             {
                 transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);

@@ -178,7 +178,7 @@ public class JobTests : GameTest
     {
         StartLevel(0);
         Assert.Equal(GameState.State.Tutorial, GameState.Current);
-        GameScene.Run(0.95f);
+        GameScene.Run(0.7f);
         Assert.Equal("Tap to jump on the beat!", scene.toast.text.text);
 
         LevelsData.Current.ActualStatus = LevelsData.Status.Complete;
@@ -193,7 +193,7 @@ public class JobTests : GameTest
     public void PauseStopsTheRunAndTheMusicAndResumeRestartsThem()
     {
         StartLevel(0);
-        GameScene.Run(1);
+        GameScene.Run(0.7f);
         var music = scene.world.gameMusic.musicSource;
         Engine.Broadcast("OnApplicationPause", true);
         GameScene.Run(0.5f);

@@ -139,7 +139,7 @@ public class RuleTests : GameTest
     public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne()
     {
         var platforms = scene.world.platformManager;
-        platforms.platformLengthMin = platforms.platformLengthMax = 0.6f;
+        platforms.platformLengthMin = platforms.platformLengthMax = 0.8f;
         platforms.ResetMap();
         platforms.DrawNextPlatform(4.95f, 0.05f);
         platforms.DrawNextPlatform(4.05f, 1.05f);
