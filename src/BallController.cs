@@ -37,7 +37,7 @@ public class BallController : MonoBehaviour
     private PlatformTest lastTest;
     private float velocityY;
     private bool isGrounded;
-    private bool isLeavingPlatform;
+    private float? leavingSurface;
     private bool isAlive;
     private bool isStuck;
     private bool wasMusicPlaying;
@@ -106,11 +106,14 @@ public class BallController : MonoBehaviour
             }
 
             lastTest = test(position, position + Vector3.up * velocityY * deltaTime, circle);
-            isLeavingPlatform &= lastTest.isGroundBelow && lastTest.isCrashing;
+            if (!lastTest.isGroundBelow)
+                leavingSurface = null;
             if (isGrounded)
             {
                 if (lastTest.isGroundBelow)
                 {
+                    // Platforms a beat apart can leave no gap: the ball rolls on at the next one's top.
+                    transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
                     velocityY = 0;
                     return;
                 }
@@ -126,9 +129,9 @@ public class BallController : MonoBehaviour
                 }
                 onFall?.Invoke();
             }
-            // A jump to a lower platform starts downwards: it lands only once it is over no platform, or
-            // over one whose top is below it.
-            else if (lastTest.isCrashing && lastTest.isGroundBelow && !isLeavingPlatform)
+            // A jump to a lower platform can come down before it is off the platform it left: it
+            // lands anywhere but there.
+            else if (lastTest.isCrashing && lastTest.isGroundBelow && lastTest.closestSurfacePoint != leavingSurface)
             {
                 transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
                 velocityY = 0;
@@ -154,7 +157,7 @@ public class BallController : MonoBehaviour
         float height = (platformTest.forwardSurfacePoint ?? transform.position.y) - transform.position.y;
         velocityY = height / flightTime + gravity * flightTime / 2;
         isGrounded = false;
-        isLeavingPlatform = platformTest.isGroundBelow;
+        leavingSurface = platformTest.isGroundBelow && height < 0 ? platformTest.closestSurfacePoint : null;
 
         Jumper.LastJumpEccentricity = eccentricity;
         if (eccentricity?.InBetween(-0.3f, 0.3f) ?? false)

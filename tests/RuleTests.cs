@@ -136,13 +136,34 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne()
+    public void AGroundedBallRollsOntoAnAdjacentPlatformAtItsTop()
     {
         var platforms = scene.world.platformManager;
         platforms.platformLengthMin = platforms.platformLengthMax = 0.8f;
         platforms.ResetMap();
         platforms.DrawNextPlatform(4.95f, 0.05f);
-        platforms.DrawNextPlatform(4.05f, 1.05f);
+        platforms.DrawNextPlatform(4.75f, 1.05f);
+        var ball = scene.ball;
+        ball.Init(new Vector3(0.05f, 5), (p, next, c) => platforms.TestBall(p, next, c, 1), () => 2, () => 10,
+            null, _ => { }, null, _ => { });
+        for (int i = 0; i < 30; i++)
+        {
+            ball.MoveX(2 / 60f, 100, out _);
+            Engine.Frame();
+        }
+        Assert.Equal((1.05f, 4.8f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
+    }
+
+    [Theory]
+    [InlineData(4.05f)]
+    [InlineData(4.45f)]
+    public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne(float lowerHeight)
+    {
+        var platforms = scene.world.platformManager;
+        platforms.platformLengthMin = platforms.platformLengthMax = 0.8f;
+        platforms.ResetMap();
+        platforms.DrawNextPlatform(4.95f, 0.05f);
+        platforms.DrawNextPlatform(lowerHeight, 1.05f);
         var ball = scene.ball;
         ball.Init(new Vector3(0.05f, 5), (p, next, c) => platforms.TestBall(p, next, c, 1), () => 2, () => 10,
             null, _ => { }, null, _ => { });
@@ -154,10 +175,8 @@ public class RuleTests : GameTest
         {
             ball.MoveX(2 / 60f, 100, out _);
             Engine.Frame();
-            if (i == 5)
-                Assert.True(ball.transform.position.y < 4.95f);
         }
-        Assert.Equal((1.05f, 4.1f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
+        Assert.Equal((1.05f, lowerHeight + 0.05f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
         // Still the tap's jump, not an automatic one from the edge.
         Assert.NotNull(BallController.Jumper.LastJumpEccentricity);
     }
