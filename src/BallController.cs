@@ -108,16 +108,18 @@ public class BallController : MonoBehaviour
             lastTest = test(position, position + Vector3.up * velocityY * deltaTime, circle);
             if (!lastTest.isGroundBelow)
                 leavingSurface = null;
+            // A grounded ball rolls on at the top below it, as platforms a beat apart can leave no gap.
+            // A jump to a lower platform can come down before it is off the platform it left: it
+            // lands anywhere but there.
+            if (lastTest.isGroundBelow && (isGrounded || lastTest.isCrashing && lastTest.closestSurfacePoint != leavingSurface))
+            {
+                transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
+                velocityY = 0;
+                isGrounded = true;
+                return;
+            }
             if (isGrounded)
             {
-                if (lastTest.isGroundBelow)
-                {
-                    // Platforms a beat apart can leave no gap: the ball rolls on at the next one's top.
-                    transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
-                    velocityY = 0;
-                    return;
-                }
-
                 // Ran off its platform: a platform one beat ahead is reached by itself.
                 isGrounded = false;
                 bool areThereClosePlatforms = lastTest.holdJumpTargetDistance.HasValue;
@@ -128,15 +130,6 @@ public class BallController : MonoBehaviour
                     return;
                 }
                 onFall?.Invoke();
-            }
-            // A jump to a lower platform can come down before it is off the platform it left: it
-            // lands anywhere but there.
-            else if (lastTest.isCrashing && lastTest.isGroundBelow && lastTest.closestSurfacePoint != leavingSurface)
-            {
-                transform.position = new Vector3(position.x, lastTest.closestSurfacePoint, position.z);
-                velocityY = 0;
-                isGrounded = true;
-                return;
             }
         }
 
