@@ -148,7 +148,7 @@ public class GameMusic : MonoBehaviour {
         // Starts the music once, when the distance still to scroll, converted to samples, falls
         // below the lead-in before the first tact.
         if (!wasPlayed && !isPaused && !musicSource.isPlaying &&
-            Mathf.CeilToInt(-worldDelta * audioConfig.samplesPerBeat / beatsInUnityMeter) <
+            Mathf.CeilToInt(-worldDelta * audioConfig.samplesPerBeat * beatsInUnityMeter) <
             audioConfig.samplesOffsetBeforeFirstTact) {
             musicSource.Play();
             wasPlayed = true;

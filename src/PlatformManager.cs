@@ -246,8 +246,8 @@ public class PlatformManager : MonoBehaviour
 
 
 		float currentLeft = tilemap.CellToWorld( current.Item1.min ).x;
-		// Adding Vector3Int.right extends the right end one cell further than max.
-		float currentRight = tilemap.CellToWorld( current.Item1.max + Vector3Int.right ).x;
+		// max is already one past the right cell, so this is the right cell's right edge.
+		float currentRight = tilemap.CellToWorld( current.Item1.max ).x;
 
 		result.closestSurfacePoint = current.Item2.bounds.max.y;
 

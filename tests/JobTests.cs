@@ -190,10 +190,22 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void TheMusicReachesItsFirstTactWhenTheBallReachesTheFirstBeat()
+    {
+        var music = scene.world.gameMusic;
+        music.beatsInUnityMeter = 2;
+        StartLevel(0);
+        while (scene.world.dynamicGroup.position.x == 0)
+            Engine.Frame();
+        var audio = LevelsData.CurrentConfig.audio;
+        Assert.InRange(music.musicSource.timeSamples, audio.samplesOffsetBeforeFirstTact - 300, audio.samplesOffsetBeforeFirstTact + 300);
+    }
+
+    [Fact]
     public void PauseStopsTheRunAndTheMusicAndResumeRestartsThem()
     {
         StartLevel(0);
-        GameScene.Run(0.7f);
+        GameScene.Run(0.5f);
         var music = scene.world.gameMusic.musicSource;
         Engine.Broadcast("OnApplicationPause", true);
         GameScene.Run(0.5f);

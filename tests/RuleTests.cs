@@ -103,7 +103,7 @@ public class RuleTests : GameTest
     public void TestBallFindsTheGroundAndTheCrashOfTheClosestPlatform()
     {
         var platforms = FourPlatforms();
-        var test = platforms.TestBall(new Vector3(0.1f, 4.2f), new Vector3(0.1f, 4.15f), null, 1);
+        var test = platforms.TestBall(new Vector3(0.05f, 4.2f), new Vector3(0.05f, 4.15f), null, 1);
         Assert.Equal((4.1f, 0f), (test.closestSurfacePoint, test.contactEccentricity), new NearComparer());
         Assert.True(test.isGroundBelow);
         Assert.False(test.isCrashing);
