@@ -195,7 +195,7 @@ public class JobTests : GameTest
         var music = scene.world.gameMusic;
         music.beatsInUnityMeter = 2;
         StartLevel(0);
-        while (scene.world.dynamicGroup.position.x == 0)
+        for (int i = 0; i < 60 * 3 && scene.world.dynamicGroup.position.x == 0; i++)
             Engine.Frame();
         var audio = LevelsData.CurrentConfig.audio;
         Assert.InRange(music.musicSource.timeSamples, audio.samplesOffsetBeforeFirstTact - 300, audio.samplesOffsetBeforeFirstTact + 300);
