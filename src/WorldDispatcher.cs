@@ -47,20 +47,20 @@ public class WorldDispatcher : MonoBehaviour
 			moveSpeed = targetMoveSpeed;
 		
 			float stabMoveX = gameMusic.StabilizationRate * moveSpeed * Time.deltaTime;
-			ball.MoveX(stabMoveX, space.ZeroPlatformBeatX, out float worldMooveX);
-			gameMusic.CheckWorldDelta(worldMooveX);
+			ball.MoveX(stabMoveX, space.ZeroPlatformBeatX, out float worldMoveX);
+			gameMusic.CheckWorldDelta(worldMoveX);
 			
 			// World and ball stay in step only while the ball pushes past its limit. Zero or
 			// negative moves leave the world where it is.
-			if (worldMooveX > 0)
+			if (worldMoveX > 0)
 			{
-				space.MoveAll(worldMooveX);
+				space.MoveAll(worldMoveX);
 				
-				dynamicGroup.position += Vector3.right * worldMooveX;
+				dynamicGroup.position += Vector3.right * worldMoveX;
 				// Runs after MoveAll, so erasing uses the new left screen edge.
 				platformManager.EraseLeft(space.LeftScreenPositionX);
 				
-				MoveLandscape?.Invoke(worldMooveX);
+				MoveLandscape?.Invoke(worldMoveX);
 
 				// Runs once per level, on the first real world move, not on StartLevel.
 				if (!worldMoved)
