@@ -284,27 +284,27 @@ public class WorldDispatcher : MonoBehaviour
 		{
 			// Both corners sit on the right edge, so every other point is offset leftwards from
 			// it.
-			Vector3 pos00 = camera.ViewportToWorldPoint(new Vector3(1f, 1f)).XY(); // Right Top
-			Vector3 pos01 = camera.ViewportToWorldPoint(new Vector3(1f, 0f)).XY(); // Right Bottom
+			Vector3 rightTop = camera.ViewportToWorldPoint(new Vector3(1f, 1f)).XY();
+			Vector3 rightBottom = camera.ViewportToWorldPoint(new Vector3(1f, 0f)).XY();
 			
 			Space space = new Space();
 
-			float DeltaY = pos00.y - pos01.y;
+			float DeltaY = rightTop.y - rightBottom.y;
 			// Width follows the canvas aspect, not the camera's. Example: DeltaY 10 with a
 			// 1080x1920 canvas gives DeltaX 10 / 1920 * 1080 = 5.625.
 			float DeltaX = DeltaY / rect.height * rect.width;
 			
 			space.points = new Dictionary<PointAlias, Vector3>()
 			{
-				{PointAlias.LeftTop, pos00 + new Vector3(-DeltaX, 0)},
-				{PointAlias.LeftBottom, pos00 + new Vector3(-DeltaX, -DeltaY)},
-				{PointAlias.LeftCenter, pos00 + new Vector3(-DeltaX, -DeltaY / 2)},
+				{PointAlias.LeftTop, rightTop + new Vector3(-DeltaX, 0)},
+				{PointAlias.LeftBottom, rightTop + new Vector3(-DeltaX, -DeltaY)},
+				{PointAlias.LeftCenter, rightTop + new Vector3(-DeltaX, -DeltaY / 2)},
 				
-				{PointAlias.RightTop, pos00},
-				{PointAlias.RightBottom, pos01},
-				{PointAlias.RightCenter, pos00 + new Vector3(0, -DeltaY / 2)},
+				{PointAlias.RightTop, rightTop},
+				{PointAlias.RightBottom, rightBottom},
+				{PointAlias.RightCenter, rightTop + new Vector3(0, -DeltaY / 2)},
 				
-				{PointAlias.MiddleCenter, pos00 + new Vector3(-DeltaX / 2, -DeltaY / 2)}
+				{PointAlias.MiddleCenter, rightTop + new Vector3(-DeltaX / 2, -DeltaY / 2)}
 			};
 			// Keys are cached so MoveAll can write to the dictionaries without enumerating them at
 			// the same time.
