@@ -219,8 +219,8 @@ public class WorldDispatcher : MonoBehaviour
 				
 				// The height rises across the gap from 6.225 to 8.5, in world units, independent
 				// of platform height.
-				float posY0 = Mathf.Lerp(5f, 8.5f, 0.35f);
-				float posY1 = Mathf.Lerp(5f, 8.5f, 1f);
+				float posY0 = Mathf.Lerp(Obstacle.LOWEST_FLY_LEVEL, Obstacle.HIGHEST_FLY_LEVEL, 0.35f);
+				float posY1 = Mathf.Lerp(Obstacle.LOWEST_FLY_LEVEL, Obstacle.HIGHEST_FLY_LEVEL, 1f);
 				float posY = Mathf.Lerp(posY0, posY1, coeffX);
 				coinGameObj.transform.position = new Vector3(posX, posY);
 				
