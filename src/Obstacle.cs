@@ -25,8 +25,8 @@ public abstract class Obstacle : MonoBehaviour
             return;
         // The first active platform is skipped and never gets a hazard before or on it.
         var platforms = platformOperator.ActivePlatformBounds().Skip(1);
-        int firstChestX = platforms.First().xMin;
-        int lastChestX = platforms.Last().xMax;
+        int firstPlatformX = platforms.First().xMin;
+        int lastPlatformX = platforms.Last().xMax;
         // Pairs each platform with the next, so N platforms give N-1 gaps.
         var groups = platforms.Take(platforms.Count() - 1).Zip(platforms.Skip(1), (current, next) => (current, next));
         foreach ((BoundsInt current, BoundsInt next) in groups)
@@ -34,14 +34,14 @@ public abstract class Obstacle : MonoBehaviour
             // x is the platform's midpoint as a 0..1 fraction of the level span, e.g. xMin 10,
             // xMax 20 over 0..100 gives 0.15.
             float
-                X0 = Mathf.Clamp01((float)(current.xMin - firstChestX) / (lastChestX - firstChestX)),
-                N = Mathf.Clamp01((float)(current.xMax - firstChestX) / (lastChestX - firstChestX)),
-                x = Mathf.Lerp(X0, N, 0.5F);
+                X0 = Mathf.Clamp01((float)(current.xMin - firstPlatformX) / (lastPlatformX - firstPlatformX)),
+                X1 = Mathf.Clamp01((float)(current.xMax - firstPlatformX) / (lastPlatformX - firstPlatformX)),
+                x = Mathf.Lerp(X0, X1, 0.5F);
             configs.ForEach(c => c.EvaluateSpawnP(x));
-            float minP = configs.Max(c => c.SpawnP);
+            float maxP = configs.Max(c => c.SpawnP);
             ObstacleConfig whatToSpawn = null;
             // The largest single chance decides whether anything spawns here at all.
-            if (UnityEngine.Random.value < minP)
+            if (UnityEngine.Random.value < maxP)
             {
                 float totalP = configs.Sum(c => c.SpawnP);
                 // Weighted pick: each config wins in proportion to its SpawnP.
