@@ -26,8 +26,8 @@ public class StaticSpikesObstacle : Obstacle
     private void SpawnMoreAt(Vector3 position)
     {
         // Cloned before anything else is added as a child, so only one extra spike results.
-        GameObject boy = Instantiate(gameObject, transform);
-        boy.transform.position = position;
+        GameObject clone = Instantiate(gameObject, transform);
+        clone.transform.position = position;
     }
 
     /// <summary>
