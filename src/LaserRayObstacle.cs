@@ -23,13 +23,13 @@ public class LaserRayObstacle : Obstacle, ITriggerableObstacle
             third = platformOperator.CellToWorld(new Vector3Int(platforms.Item1.max.x, 0)),
             fourth = platformOperator.CellToWorld(new Vector3Int(platforms.Item2.min.x, 0));
         // Trigger sits 55% along the left platform; the laser goes at the gap's middle.
-        float xLaser = Lerp(first.x, second.x, 0.55F), xEdge = Lerp(third.x, fourth.x, 0.5F);
-        float centerX = platformOperator.CellToWorld(new Vector3Int(platforms.Item1.max.x + 1, 0)).x;
+        float xTrigger = Lerp(first.x, second.x, 0.55F), xGapMiddle = Lerp(third.x, fourth.x, 0.5F);
+        float xCap = platformOperator.CellToWorld(new Vector3Int(platforms.Item1.max.x + 1, 0)).x;
         float y = first.y;
         transform.SetParent(parent);
         // Laser is capped one cell past the platform end, so wide gaps do not push it far out.
-        transform.position = new Vector3(Min(xEdge, centerX), y, 0);
-        triggerTr.position = new Vector3(xLaser, y, 0);
+        transform.position = new Vector3(Min(xGapMiddle, xCap), y, 0);
+        triggerTr.position = new Vector3(xTrigger, y, 0);
     }
 
     public void Trigger()
