@@ -9,9 +9,9 @@ public abstract class AbovePlatformObstacle : Obstacle {
     /// </summary>
     protected override void Spawn(Transform parent, PlatformManager.PlatformOperator platformOperator,
                                   (BoundsInt, BoundsInt) platforms) {
-        BoundsInt minorPlatform = platforms.Item1;
-        Vector3 topLeft = platformOperator.CellToWorld(new Vector3Int(minorPlatform.min.x, minorPlatform.max.y, 0));
-        Vector3 topRight = platformOperator.CellToWorld(new Vector3Int(minorPlatform.max.x, minorPlatform.max.y, 0));
+        BoundsInt platform = platforms.Item1;
+        Vector3 topLeft = platformOperator.CellToWorld(new Vector3Int(platform.min.x, platform.max.y, 0));
+        Vector3 topRight = platformOperator.CellToWorld(new Vector3Int(platform.max.x, platform.max.y, 0));
         float x = Mathf.Lerp(topLeft.x, topRight.x, 0.5f);
         float y = Height;
         transform.SetParent(parent);
