@@ -31,8 +31,8 @@ public class BallTrigger : MonoBehaviour
                         // Чел залітів в перепону
                         Debug.Log("Obstacle HIT! (LJE = " + (BallController.Jumper.LastJumpEccentricity?.ToString() ?? "NULL") + ")");
                         // Sticky obstacles report the hit with false instead of true.
-                        bool mustActiveCoinFly = collision.gameObject.GetComponentInParent<Obstacle>() is IStickyObstacle;
-                        OnTriggerGameOver?.Invoke(!mustActiveCoinFly);
+                        bool isSticky = collision.gameObject.GetComponentInParent<Obstacle>() is IStickyObstacle;
+                        OnTriggerGameOver?.Invoke(!isSticky);
 
                         // Impulse on collision excluding the links, we have for example on HOMYACHOK blocks 
                         if (collision.rigidbody != null)
