@@ -13,8 +13,7 @@ public abstract class AbovePlatformObstacle : Obstacle {
         Vector3 topLeft = platformOperator.CellToWorld(new Vector3Int(platform.min.x, platform.max.y, 0));
         Vector3 topRight = platformOperator.CellToWorld(new Vector3Int(platform.max.x, platform.max.y, 0));
         float x = Mathf.Lerp(topLeft.x, topRight.x, 0.5f);
-        float y = Height;
         transform.SetParent(parent);
-        transform.position = new Vector3(x, y);
+        transform.position = new Vector3(x, Height);
     }
 }

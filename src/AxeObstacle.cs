@@ -17,9 +17,8 @@ public class AxeObstacle : Obstacle
             lFirstCell = platformOperator.CellToWorld(new Vector3Int(left.min.x, left.max.y, 0)),
             lSecondCell = platformOperator.CellToWorld(new Vector3Int(left.max.x, left.max.y, 0));
         float xMid = Mathf.Lerp(lFirstCell.x, lSecondCell.x, 0.5F);
-        float y = lFirstCell.y;
         transform.SetParent(parent);
-        transform.position = new Vector3(xMid, y);
+        transform.position = new Vector3(xMid, lFirstCell.y);
         // Axe blade hangs half the platform's width below the pivot.
         axeTr.localPosition = Vector2.down * (lSecondCell.x - lFirstCell.x) / 2;
         // First swings to one side by swingAngle, then loops full 2×swingAngle swings back and
