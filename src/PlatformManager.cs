@@ -265,7 +265,7 @@ public class PlatformManager : MonoBehaviour
 		switch( lookAtPlatforms ) {
 			case 0:
 				// The jump target is the far platform's left edge, capped at the forward
-				// platform's left cell plus twice the longest platform length.
+				// platform's right end plus twice the longest platform length.
 				result.jumpTargetDistance = Mathf.Min( tilemap.CellToWorld( far.Value.Item1.min ).x, tilemap.CellToWorld( forward.Value.Item1.max ).x + 2*platformLengthMax ) - position.x;
 				result.reviveTargetDistance = beyond.HasValue ? Mathf.Min( tilemap.CellToWorld( beyond.Value.Item1.min ).x, tilemap.CellToWorld( far.Value.Item1.max ).x + 2*platformLengthMax ) - position.x : null;
 				break;
