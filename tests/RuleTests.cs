@@ -135,29 +135,10 @@ public class RuleTests : GameTest
         Assert.Null(platforms.TestBall(new Vector3(5.1f, 4.1f), Vector3.zero, null, 1).jumpTargetDistance);
     }
 
-    [Fact]
-    public void AGroundedBallRollsOntoAnAdjacentPlatformAtItsTop()
-    {
-        var platforms = scene.world.platformManager;
-        platforms.platformLengthMin = platforms.platformLengthMax = 0.8f;
-        platforms.ResetMap();
-        platforms.DrawNextPlatform(4.95f, 0.05f);
-        platforms.DrawNextPlatform(4.75f, 1.05f);
-        var ball = scene.ball;
-        ball.Init(new Vector3(0.05f, 5), (p, next, c) => platforms.TestBall(p, next, c, 1), () => 2, () => 10,
-            null, _ => { }, null, _ => { });
-        for (int i = 0; i < 30; i++)
-        {
-            ball.MoveX(2 / 60f, 100, out _);
-            Engine.Frame();
-        }
-        Assert.Equal((1.05f, 4.8f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
-    }
-
-    [Theory]
-    [InlineData(4.05f)]
-    [InlineData(4.45f)]
-    public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne(float lowerHeight)
+    /// <summary>
+    /// A ball on the middle of a platform of 0.8 at 4.95, a lower one a beat on, and the world moving 2 a second.
+    /// </summary>
+    private BallController BallBeforeALowerPlatform(float lowerHeight)
     {
         var platforms = scene.world.platformManager;
         platforms.platformLengthMin = platforms.platformLengthMax = 0.8f;
@@ -167,15 +148,40 @@ public class RuleTests : GameTest
         var ball = scene.ball;
         ball.Init(new Vector3(0.05f, 5), (p, next, c) => platforms.TestBall(p, next, c, 1), () => 2, () => 10,
             null, _ => { }, null, _ => { });
-        Engine.Frame();
-        BallController.Jumper.Enable();
-        Input.Press(KeyCode.Mouse0);
-        BallController.Jumper.Update();
+        return ball;
+    }
+
+    /// <summary>
+    /// Half a second of frames, the ball moving on by a beat.
+    /// </summary>
+    private static void MoveOnABeat(BallController ball)
+    {
         for (int i = 0; i < 30; i++)
         {
             ball.MoveX(2 / 60f, 100, out _);
             Engine.Frame();
         }
+    }
+
+    [Fact]
+    public void AGroundedBallRollsOntoAnAdjacentPlatformAtItsTop()
+    {
+        var ball = BallBeforeALowerPlatform(4.75f);
+        MoveOnABeat(ball);
+        Assert.Equal((1.05f, 4.8f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
+    }
+
+    [Theory]
+    [InlineData(4.05f)]
+    [InlineData(4.45f)]
+    public void ATapTowardsALowerPlatformABeatOnLeavesItsPlatformAndLandsOnTheLowerOne(float lowerHeight)
+    {
+        var ball = BallBeforeALowerPlatform(lowerHeight);
+        Engine.Frame();
+        BallController.Jumper.Enable();
+        Input.Press(KeyCode.Mouse0);
+        BallController.Jumper.Update();
+        MoveOnABeat(ball);
         Assert.Equal((1.05f, lowerHeight + 0.05f), (ball.transform.position.x, ball.transform.position.y), new NearComparer());
         // Still the tap's jump, not an automatic one from the edge.
         Assert.NotNull(BallController.Jumper.LastJumpEccentricity);
